@@ -138,6 +138,7 @@ namespace Assets.Scripts.Game
             yield return new WaitForSeconds(1.5f + Random.Range(0f,0.5f));
             
             nowLevel = GetGameObjectLevel(level);
+            Player.inst.RestCreatePoint();
             // One frame passes before the loading screen is hidden and walls are looked up in the
             // new level.
             yield return null;

@@ -1,5 +1,3 @@
-using Assets.Scripts.Event;
-using Assets.Scripts.Util;
 using DG.Tweening;
 using UnityEngine;
 
