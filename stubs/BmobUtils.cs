@@ -26,9 +26,11 @@ namespace engine.utils.bmob.utils
 		static string Now() => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 		static string Results(IEnumerable<JsonNode> rows) => new JsonObject { ["results"] = new JsonArray(rows.ToArray()) }.ToJsonString();
 
-		// Calls back once, on the first MoveNext: (answer, null) or (null, error).
+		// Calls back once, after half a second of frames (the network's round trip): (answer, null) or (null, error).
 		static IEnumerator Answer(Func<string> work, Action<string, string> cb)
 		{
+			for (int i = 0; i < 25; i++)
+				yield return null;
 			string text = null, err = null;
 			try
 			{
@@ -39,7 +41,6 @@ namespace engine.utils.bmob.utils
 				err = e.Message;
 			}
 			cb(text, err);
-			yield break;
 		}
 
 		static bool Same(JsonNode a, JsonNode b) => a?.ToJsonString() == b?.ToJsonString();

@@ -327,6 +327,7 @@ namespace FairyGUI
 
 		public void PlayOneShotSound(AudioClip clip, float volumeScale = 1)
 		{
+			Debug.Log("PlayOneShotSound " + clip.name);
 		}
 	}
 

@@ -47,9 +47,20 @@ namespace UnityEngine
 		static Dictionary<(Type, string), MethodInfo> cache = new Dictionary<(Type, string), MethodInfo>();
 		const double Eps = 1e-6;
 
+		// What the start's touches destroyed between frames goes first, as Unity ends it in the touch's own frame.
+		static void Purge()
+		{
+			for (Object[] d; (d = doomed.ToArray()).Length > 0;)
+			{
+				doomed.Clear();
+				Array.ForEach(d, Kill);
+			}
+		}
+
 		public static void Step()
 		{
 			frame++;
+			Purge();
 			var scene = SceneManager.pending;
 			if (scene != null)
 			{
@@ -92,11 +103,7 @@ namespace UnityEngine
 				}
 			timers.RemoveAll(x => x.off);
 			DG.Tweening.DOTween.ManualUpdate(Time.deltaTime, 0.02f);
-			for (Object[] d; (d = doomed.ToArray()).Length > 0;)
-			{
-				doomed.Clear();
-				Array.ForEach(d, Kill);
-			}
+			Purge();
 			Input.EndFrame();
 			Time.t += Time.deltaTime;
 			Time.u += 0.02;
