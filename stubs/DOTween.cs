@@ -58,17 +58,8 @@ namespace DG.Tweening
 		{
 		}
 
-		public void Kill(bool complete = false)
-		{
-			if (killed)
-				return;
-			killed = true;
-			if (complete && loops >= 0)
-			{
-				Goto(Full);
-				onComplete?.Invoke();
-			}
-		}
+		// The game only kills without completing.
+		public void Kill(bool complete = false) => killed = true;
 	}
 
 	// A tween of a few floats from their values at its first update to the end values.

@@ -89,7 +89,6 @@ namespace UnityEngine
 				Physics2D.Step(Time.deltaTime);
 			}
 			Each("Update");
-			Each("LateUpdate");
 			foreach (var c in cos.ToArray())
 				if (!c.done && (c.wait is Coroutine k ? k.done : frame > c.fr && (!(c.wait is WaitForSeconds) || Time.t + Eps >= c.due)))
 					Advance(c);
@@ -318,13 +317,13 @@ namespace UnityEngine
 			return g;
 		}
 
-		// Unity's rule (public or [SerializeField], of serializable kinds); others keep the constructor's value.
+		// Unity's rule (public fields of serializable kinds); others keep the constructor's value.
 		static bool Serialized(FieldInfo f)
 		{
 			var t = f.FieldType;
 			if (f.IsNotSerialized || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(t))
 				return false;
-			if (!f.IsPublic && f.DeclaringType.Assembly != typeof(Object).Assembly && !f.IsDefined(typeof(SerializeField)))
+			if (!f.IsPublic && f.DeclaringType.Assembly != typeof(Object).Assembly)
 				return false;
 			return t.IsValueType || t == typeof(string) || t.IsArray || typeof(Object).IsAssignableFrom(t)
 				|| (t.IsGenericType ? t.GetGenericTypeDefinition() == typeof(List<>) : t.IsClass && t.IsSerializable);
@@ -383,7 +382,6 @@ namespace UnityEngine
 	{
 		public static List<string> logLines = new List<string>();
 		public static void Log(object message) => logLines.Add(message == null ? "Null" : message.ToString());
-		public static void LogError(object message) => Log(message);
 	}
 
 	public enum RuntimePlatform { IPhonePlayer, Android, LinuxPlayer }

@@ -64,18 +64,7 @@ namespace UnityEngine
 		}
 		// Unity's order: z, then x, then y.
 		public static Quaternion Euler(float x, float y, float z) => Axis(0, 1, 0, y) * Axis(1, 0, 0, x) * Axis(0, 0, 1, z);
-		public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
 		public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				float sx = Mathf.Clamp(-2 * (y * z - w * x), -1, 1);
-				return new Vector3(N(MathF.Asin(sx)), N(MathF.Atan2(2 * (x * z + w * y), 1 - 2 * (x * x + y * y))), N(MathF.Atan2(2 * (x * y + w * z), 1 - 2 * (x * x + z * z))));
-			}
-			set => this = Euler(value);
-		}
-		static float N(float r) { float d = MathF.Round(r * Mathf.Rad2Deg * 1e4f) / 1e4f % 360; return d < 0 ? d + 360 : d; }
 		public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
 			a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y, a.w * b.y - a.x * b.z + a.y * b.w + a.z * b.x,
 			a.w * b.z + a.x * b.y - a.y * b.x + a.z * b.w, a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);

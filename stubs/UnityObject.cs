@@ -7,7 +7,6 @@ using System.Linq;
 namespace UnityEngine
 {
 	public class HideInInspector : Attribute { }
-	public class SerializeField : Attribute { }
 
 	public class Object
 	{
@@ -27,11 +26,9 @@ namespace UnityEngine
 		public override bool Equals(object o) => ReferenceEquals(this, o);
 		public override int GetHashCode() => id;
 
-		public static void Destroy(Object obj, float t = 0f)
+		public static void Destroy(Object obj)
 		{
-			if (t > 0)
-				Frames.After(t, obj, null, () => Destroy(obj));
-			else if (Alive(obj))
+			if (Alive(obj))
 				Frames.doomed.Add(obj);
 		}
 		public static void DontDestroyOnLoad(Object target)
@@ -41,12 +38,10 @@ namespace UnityEngine
 				g.tr.root.go.keep = true;
 		}
 		public static T Instantiate<T>(T original) where T : Object => (T)Frames.Clone(original, null, null, null);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Frames.Clone(original, parent, null, null);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Frames.Clone(original, null, position, rotation);
 		// Components on active objects (or active GameObjects), in creation order.
 		public static T[] FindObjectsOfType<T>() where T : Object
 			=> Frames.all.Where(g => g.activeInHierarchy).SelectMany(g => g is T t ? new[] { t } : g.comps.OfType<T>()).ToArray();
-		public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 	}
 
 	public sealed class GameObject : Object
@@ -143,14 +138,11 @@ namespace UnityEngine
 			Frames.Advance(c);
 			return c;
 		}
-		public void StopAllCoroutines() => Frames.cos.ForEach(c => c.done |= c.owner == this);
 		public void Invoke(string methodName, float time) => Frames.After(time, this, methodName, () => Frames.Call(this, methodName));
-		public void CancelInvoke() => Frames.Cancel(this, null);
-		public void CancelInvoke(string methodName) => Frames.Cancel(this, methodName);
 	}
 
 	// Children follow the parent's position and x/y scale; rotation does not move them.
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Vector3 lp, ls = Vector3.one;
 		internal Quaternion lr = Quaternion.identity;
@@ -159,7 +151,6 @@ namespace UnityEngine
 
 		public Vector3 localPosition { get => lp; set => lp = value; }
 		public Vector3 localScale { get => ls; set => ls = value; }
-		public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
 		static Vector3 Mul(Vector3 a, Vector3 s, Vector3 b) => new Vector3(a.x * s.x + b.x, a.y * s.y + b.y, a.z + b.z);
 		static float D(float a, float b) => b == 0 ? 0 : a / b;
 		static Vector3 Div(Vector3 a, Vector3 s) => new Vector3(D(a.x, s.x), D(a.y, s.y), a.z);
@@ -176,9 +167,6 @@ namespace UnityEngine
 		}
 		public Transform parent { get => par; set => SetParent(value); }
 		public Transform root => par is null ? this : par.root;
-		public int childCount => kids.Count;
-		public Transform GetChild(int index) => kids[index];
-		public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
 
 		public void SetParent(Transform p, bool worldPositionStays = true)
 		{
@@ -209,6 +197,5 @@ namespace UnityEngine
 			return t;
 		}
 		public void Translate(float x, float y, float z) => position += new Vector3(x, y, z);
-		public void Translate(Vector3 translation) => position += translation;
 	}
 }

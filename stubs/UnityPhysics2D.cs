@@ -63,9 +63,8 @@ namespace UnityEngine
 
 	public class Collision2D
 	{
-		public Collider2D collider, otherCollider;
+		public Collider2D collider;
 		public Rigidbody2D rigidbody => collider.attachedRigidbody;
-		public Rigidbody2D otherRigidbody => otherCollider.attachedRigidbody;
 		public GameObject gameObject => rigidbody is object ? rigidbody.go : collider.go;
 		public Transform transform => gameObject.tr;
 	}
@@ -206,7 +205,7 @@ namespace UnityEngine
 		// To the collider's object, and to its body's object when that is a parent.
 		static void To(Collider2D me, Collider2D other, string m, bool trigger)
 		{
-			object arg = trigger ? other : new Collision2D { collider = other, otherCollider = me };
+			object arg = trigger ? other : new Collision2D { collider = other };
 			foreach (var g in new[] { me.go, me.attachedRigidbody?.go }.Distinct())
 				if (g is object && !g.dead)
 					g.SendMessage(m, arg);
