@@ -50,7 +50,7 @@ namespace Assets.Scripts.Game
 			foreach (Collider2D c in Physics2D.OverlapBoxAll(b.center, b.size, 0, 1 << LayerMask.NameToLayer("Enemy")))
 			{
 				MoveJumpControl mjc = c.GetComponent<MoveJumpControl>();
-				if (mjc.PlayerState == PlayerState.Run && !mjc.isShotMe && !mjc.isDoorBounceOnFlag)
+				if (mjc.PlayerState == PlayerState.Run && !mjc.isShotMe && !mjc.isDoorBounceOnFlag && !c.GetComponent<EnemyControl>().IsWDCat)
 				{
 					SetDeath();
 					return;

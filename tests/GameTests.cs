@@ -362,6 +362,7 @@ public class GameTests
 		Put(wd, HX - 1, -3.6f);
 		s.Run("wait 0.2");
 		Assert.Equal(PlayerState.Death, P.PlayerState);
+		Assert.True(wd == null);
 	}
 
 	[Fact]
