@@ -307,6 +307,7 @@ namespace FairyGUI
 	{
 		public static GRoot inst = new GRoot();
 		public GObject touchTarget;
+		public float soundVolume = 1;
 
 		public GRoot()
 		{
@@ -327,7 +328,10 @@ namespace FairyGUI
 
 		public void PlayOneShotSound(AudioClip clip, float volumeScale = 1)
 		{
-			Debug.Log("PlayOneShotSound " + clip.name);
+			if (soundVolume > 0)
+			{
+				Debug.Log("PlayOneShotSound " + clip.name);
+			}
 		}
 	}
 

@@ -422,6 +422,7 @@ public class GameTests
 		Assert.Contains("audio Bg muted", s.Run("click musicBtn"));
 		Assert.Contains("musicBtn=off soundBtn=off", s.Run("click soundBtn"));
 		Assert.False(Sounds.inst.IsMusic || Sounds.inst.IsSound);
+		Assert.Equal(0, FairyGUI.GRoot.inst.soundVolume);
 		t = s.Run("click startGameBtn");
 		Assert.StartsWith("scene Main Run timeScale 1", t);
 		Assert.DoesNotContain("dialog", t);

@@ -17,6 +17,7 @@ namespace engine.utils
 			_bgSource = gameObject.AddComponent<AudioSource>();
 			_bgSource.loop = true;
 			_bgSource.mute = !IsMusic;
+			GRoot.inst.soundVolume = IsSound ? 1 : 0;
 		}
 
 		public bool IsMusic
@@ -32,7 +33,11 @@ namespace engine.utils
 		public bool IsSound
 		{
 			get { return PlayerPrefs.GetInt("IsSound", 1) == 1; }
-			set { PlayerPrefs.SetInt("IsSound", value ? 1 : 0); }
+			set
+			{
+				PlayerPrefs.SetInt("IsSound", value ? 1 : 0);
+				GRoot.inst.soundVolume = value ? 1 : 0;
+			}
 		}
 
 		public float BgPitch
