@@ -459,11 +459,13 @@ public class GameTests
 		Assert.Contains("| x1 |", t);
 		Assert.DoesNotContain("dialog", t);
 		Assert.Equal(0, GameRole.inst.GetScore());
-		// At level 1 death goes straight to the dialog; its menu button leaves.
+		// At level 1 death goes straight to the dialog; its menu button leaves, and a new game starts at 0.
 		GameRole.inst.SetLife(0);
+		MainUI.inst.AddScore(300);
 		Kill();
 		Assert.Contains("dialog GameoverDialog", s.Run("wait 1.6"));
 		Assert.StartsWith("scene Menu timeScale 1", s.Run("click goMenuBtn"));
+		Assert.Equal(0, GameRole.inst.GetScore());
 	}
 
 	[Fact]

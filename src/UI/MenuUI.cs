@@ -40,11 +40,12 @@ namespace Assets.Scripts.Game.UI
 			_moreBtn.onClick.Add(ClickMoreGameBtn);
 			_dingBtn.onClick.Add (ClickDingBtn);
 
-			// Resets state a previous run may have left: frozen time from a dialog, level and
-			// life.
+			// Resets state a previous run may have left: frozen time from a dialog, level, life
+			// and score.
 			Time.timeScale = 1;
 			GameRole.inst.SetLevel(1);
 			GameRole.inst.SetLife(1);
+			GameRole.inst.ClearScore();
 			Sounds.inst.StopBgMusic();
 
 			if (Application.platform == RuntimePlatform.IPhonePlayer) {
