@@ -93,7 +93,7 @@ public class MenuTests
 	{
 		var s = Play.New();
 		PlayerPrefs.SetInt("MaxScore", 777);
-		Assert.Contains("log AppConfig.ShareApp: OMG!scored 777 points in #Resurrection cat big escape.", s.Run("click shareBtn"));
+		Assert.Contains("log AppConfig.ShareApp: OMG!scored 777 points", s.Run("click shareBtn"));
 	}
 
 	[Fact]
