@@ -295,6 +295,9 @@ public class EnemyControl : MonoBehaviour
 
     void CancelHideDaoJuBack()
     {
+        // A respawn also ends the slide and the timed call of a hide still in progress.
+        _transform.DOKill(false);
+        CancelInvoke("CancelHideDaoJuBack");
         for (int i = 0; i < _moveJumpControl.spriteRendererChilds.Length; i++)
         {
             SpriteRenderer sr = _moveJumpControl.spriteRendererChilds[i];

@@ -139,6 +139,7 @@ namespace UnityEngine
 			return c;
 		}
 		public void Invoke(string methodName, float time) => Frames.After(time, this, methodName, () => Frames.Call(this, methodName));
+		public void CancelInvoke(string methodName) => Frames.Cancel(this, methodName);
 	}
 
 	// Children follow the parent's position and x/y scale; rotation does not move them.

@@ -372,6 +372,10 @@ public class GameTests
 		var line = One<Line>();
 		line.life = 2;
 		Put(Cat("Cat2"), 3, 2.4f);
+		var c3 = Cat("Cat3");
+		Put(c3, -5.9f, -0.6f);
+		c3.nowMoveDir = -1;
+		s.Run("wait 0.1");
 		Kill();
 		var t = s.Run("wait 1.5");
 		Assert.Contains("hero (6.0,-3.6) Run", t);
@@ -380,6 +384,11 @@ public class GameTests
 		Assert.True(MainUI.inst.gameRunTime < 0.2f);
 		foreach (var c in LevelManager.inst.nowLevel.GetComponentsInChildren<EnemyControl>(true))
 			Assert.True((c.transform.position - c.createPoint).magnitude < 0.3f, c.name);
+		// The hide before the death no longer ends a new hide.
+		Put(c3, -5.9f, -0.6f);
+		c3.nowMoveDir = -1;
+		s.Run("wait 3");
+		Assert.Equal(PlayerState.HideDaoJu, c3._moveJumpControl.PlayerState);
 		Kill();
 		t = s.Run("wait 1.6");
 		Assert.StartsWith("scene Main GameOver timeScale 0", t);
