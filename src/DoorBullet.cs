@@ -130,7 +130,7 @@ namespace Assets.Scripts.Game
             //判定敌人与子弹的碰撞
             EnemyControl ec = collision.gameObject.GetComponent<EnemyControl>();
             // Hat cats are never collected. isShotMe keeps an enemy from being added twice.
-            if (!ec.IsWDCat && !ec._moveJumpControl.isShotMe)
+            if (ec != null && !ec.IsWDCat && !ec._moveJumpControl.isShotMe)
             {
                 ec._moveJumpControl.ShotMe();
                 // Parenting makes the enemy ride along with the shot's Translate.
