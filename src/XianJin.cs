@@ -189,7 +189,10 @@ namespace Assets.Scripts.Game
             _boxCollider2D.isTrigger = false;
 			_spriteRenderer.enabled = true;
             _spriteRenderer.color = Color.white;
-            _spriteRenderer.sprite = ground._spriteRenderer.sprite;
+            if (ground != null)
+            {
+                _spriteRenderer.sprite = ground._spriteRenderer.sprite;
+            }
 
         }
     }
