@@ -387,7 +387,8 @@ public class EnemyControl : MonoBehaviour
     {
         Vector2 myPos = _transform.position;
         RaycastHit2D lD = Physics2D.Raycast(myPos, Vector2.up, 100, checkLineToGroundLayerMask);
-        float groundUpPointY = lD.point.y;
+        // With no ground above, every height above the floor counts as this floor.
+        float groundUpPointY = lD ? lD.point.y : float.MaxValue;
         lD = Physics2D.Raycast(myPos, Vector2.down, 100, checkLineToGroundLayerMask);
         float groundDownPointY = lD.point.y;
         Vector3 pcp = Player.inst.GetPlayerCenterPos();
