@@ -48,6 +48,13 @@ public class GameTests
 		Assert.Equal(PlayerState.Death, P.PlayerState);
 	}
 
+	// A cat just right of the middle floor's item, walking onto it.
+	static void ToItem(EnemyControl c)
+	{
+		Put(c, -5.9f, -0.6f);
+		c.nowMoveDir = -1;
+	}
+
 	// Walk left until the closed Door1 stops the hero, facing it.
 	void ToDoor1() => Do("hold left", "wait 1", "release");
 
@@ -284,8 +291,7 @@ public class GameTests
 	{
 		Go("Cat3");
 		var c = Cat("Cat3");
-		Put(c, -5.9f, -0.6f);
-		c.nowMoveDir = -1;
+		ToItem(c);
 		s.Run("wait 0.1");
 		Assert.Equal(PlayerState.HideDaoJu, c._moveJumpControl.PlayerState);
 		Put(P, -6.5f, -0.6f);
@@ -373,8 +379,7 @@ public class GameTests
 		line.life = 2;
 		Put(Cat("Cat2"), 3, 2.4f);
 		var c3 = Cat("Cat3");
-		Put(c3, -5.9f, -0.6f);
-		c3.nowMoveDir = -1;
+		ToItem(c3);
 		s.Run("wait 0.1");
 		Kill();
 		var t = s.Run("wait 1.5");
@@ -384,9 +389,8 @@ public class GameTests
 		Assert.True(MainUI.inst.gameRunTime < 0.2f);
 		foreach (var c in LevelManager.inst.nowLevel.GetComponentsInChildren<EnemyControl>(true))
 			Assert.True((c.transform.position - c.createPoint).magnitude < 0.3f, c.name);
-		// The hide before the death no longer ends a new hide.
-		Put(c3, -5.9f, -0.6f);
-		c3.nowMoveDir = -1;
+		// A hide from before the death does not end the new one.
+		ToItem(c3);
 		s.Run("wait 3");
 		Assert.Equal(PlayerState.HideDaoJu, c3._moveJumpControl.PlayerState);
 		Kill();
