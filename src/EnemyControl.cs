@@ -119,8 +119,7 @@ public class EnemyControl : MonoBehaviour
     {
         int dir = 0;
         // A 50 out of 100 chance to go right.
-        bool flag = engine.utils.RateUtils.IsHitProbability(50, 100);
-        if (flag)
+        if (engine.utils.RateUtils.IsHitProbability(50, 100))
         {
             dir = 1;
         }
@@ -189,8 +188,7 @@ public class EnemyControl : MonoBehaviour
         {
             randNum += GameRole.inst.GetLevel();
         }
-        bool flag = engine.utils.RateUtils.IsHitProbability(randNum, 100);
-        if (flag)
+        if (engine.utils.RateUtils.IsHitProbability(randNum, 100))
         {
             return true;
         }
@@ -224,8 +222,7 @@ public class EnemyControl : MonoBehaviour
             Vector2 center = _moveJumpControl._b2d.bounds.center;
             Vector2 size = _moveJumpControl._b2d.size;
             // The box is tested against the Player layer on every physics step.
-            bool flag = Physics2D.OverlapBox(center, size, 0, 1 << LayerMask.NameToLayer("Player"));
-            if (flag)
+            if (Physics2D.OverlapBox(center, size, 0, 1 << LayerMask.NameToLayer("Player")))
             {
                 //猫戴着帽子碰玩家，玩家直接死亡.
                 Destroy(_gameObject);
@@ -238,8 +235,7 @@ public class EnemyControl : MonoBehaviour
     {
         // A 70 out of 100 chance to drop the jump-to-player decision, so the next jump rolls
         // again.
-        bool flag = engine.utils.RateUtils.IsHitProbability(70, 100);
-        if (flag)
+        if (engine.utils.RateUtils.IsHitProbability(70, 100))
         {
             this.isRandJumpToPlayerFlag = false;
             this.isJumpToPlayerFlag = false;
@@ -316,22 +312,21 @@ public class EnemyControl : MonoBehaviour
     /// <returns></returns>
     Vector2 GetLineToGroundPos()
     {
-        Vector2 point;
-        point = new Vector2();
+        Vector2 point = new Vector2();
         Vector2 myPos = _transform.position;
         Vector2 upHitPoint = point;
-        RaycastHit2D lD = Physics2D.Raycast(myPos, Vector2.up, 100, checkLineToGroundLayerMask);
+        RaycastHit2D hit = Physics2D.Raycast(myPos, Vector2.up, 100, checkLineToGroundLayerMask);
         // If a ray hits nothing, that bound stays 0. The x of the result is always 0, and callers
         // overwrite it.
-        if (lD.collider != null)
+        if (hit.collider != null)
         {
-            upHitPoint = lD.point;
+            upHitPoint = hit.point;
         }
         Vector2 downHitPoint = point;
-        lD = Physics2D.Raycast(myPos, Vector2.down, 100, checkLineToGroundLayerMask);
-        if (lD.collider != null)
+        hit = Physics2D.Raycast(myPos, Vector2.down, 100, checkLineToGroundLayerMask);
+        if (hit.collider != null)
         {
-            downHitPoint = lD.point;
+            downHitPoint = hit.point;
         }
         // The target stays 0.3 inside each surface. With the floor at y -2 and the ceiling at 1, y
         // falls between -1.7 and 0.7.
@@ -379,18 +374,17 @@ public class EnemyControl : MonoBehaviour
         {
             randNum = 70;
         }
-        bool flag = engine.utils.RateUtils.IsHitProbability(randNum, 100);
-        return flag;
+        return engine.utils.RateUtils.IsHitProbability(randNum, 100);
     }
 
     void JumpToPlayer()
     {
         Vector2 myPos = _transform.position;
-        RaycastHit2D lD = Physics2D.Raycast(myPos, Vector2.up, 100, checkLineToGroundLayerMask);
+        RaycastHit2D hit = Physics2D.Raycast(myPos, Vector2.up, 100, checkLineToGroundLayerMask);
         // With no ground above, every height above the floor counts as this floor.
-        float groundUpPointY = lD ? lD.point.y : float.MaxValue;
-        lD = Physics2D.Raycast(myPos, Vector2.down, 100, checkLineToGroundLayerMask);
-        float groundDownPointY = lD.point.y;
+        float groundUpPointY = hit ? hit.point.y : float.MaxValue;
+        hit = Physics2D.Raycast(myPos, Vector2.down, 100, checkLineToGroundLayerMask);
+        float groundDownPointY = hit.point.y;
         Vector3 pcp = Player.inst.GetPlayerCenterPos();
         // The player counts as on this floor when its center lies between the ground below and the
         // ground above. Otherwise the enemy falls back to a random height.
