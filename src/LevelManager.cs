@@ -24,7 +24,7 @@ namespace Assets.Scripts.Game
 		
 		public Level nowLevel;
 
-		EnemyControl wdCatGameObject;
+		EnemyControl wdCat;
 		
 		Dictionary<int, GameObject> levelPrefabsMap = new Dictionary<int, GameObject>();
 
@@ -97,10 +97,10 @@ namespace Assets.Scripts.Game
 			// The cast to Vector2 drops z, so the cat spawns at z = 0.
 			var createPoint = (Vector2)nowLevel.enemyCreatePointTransform.position;
 			var go = Instantiate(prefab, createPoint, Quaternion.identity);
-			wdCatGameObject = go.GetComponent<EnemyControl>();
-			wdCatGameObject._moveJumpControl.PlayerState = PlayerState.None;
+			wdCat = go.GetComponent<EnemyControl>();
+			wdCat._moveJumpControl.PlayerState = PlayerState.None;
             float speed = Player.inst.speed * 1.3f;
-            wdCatGameObject._moveJumpControl._speed = speed;
+            wdCat._moveJumpControl._speed = speed;
 		}
 
 		public void ClearHurry()
@@ -156,10 +156,10 @@ namespace Assets.Scripts.Game
 
 		public void RemoveWDCat()
 		{
-			if(wdCatGameObject != null)
+			if(wdCat != null)
 			{
-				Destroy(wdCatGameObject._gameObject);
-				wdCatGameObject = null;
+				Destroy(wdCat._gameObject);
+				wdCat = null;
 			}
 		}
 		
@@ -265,8 +265,7 @@ namespace Assets.Scripts.Game
 				newEnemyAtCreatePointQ.Enqueue(list[i]);
 			}
 			
-			var createPointPos = createPoint;
-			StartCoroutine(DoCreateNewEnemy(createPointPos, list.Count));
+			StartCoroutine(DoCreateNewEnemy(createPoint, list.Count));
 		}
 
 		/// <summary>
@@ -306,15 +305,15 @@ namespace Assets.Scripts.Game
 		void GetLeftRightWall()
 		{
 			// On a miss, the wall field keeps its earlier value.
-			var hit1 = Physics2D.Raycast(_transform.position, Vector2.right, 1000f, (int)leftRightWallLayerMask);
-			if (hit1)
+			var rightHit = Physics2D.Raycast(_transform.position, Vector2.right, 1000f, leftRightWallLayerMask);
+			if (rightHit)
 			{
-				rightWall = hit1.transform.GetComponent<Wall>();
+				rightWall = rightHit.transform.GetComponent<Wall>();
 			}
-			var hit2 = Physics2D.Raycast(_transform.position, Vector2.left, 1000f, (int)leftRightWallLayerMask);
-			if (hit2)
+			var leftHit = Physics2D.Raycast(_transform.position, Vector2.left, 1000f, leftRightWallLayerMask);
+			if (leftHit)
 			{
-				leftWall = hit2.transform.GetComponent<Wall>();
+				leftWall = leftHit.transform.GetComponent<Wall>();
 			}
 		}
 	}
