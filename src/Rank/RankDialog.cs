@@ -146,10 +146,6 @@ namespace Assets.Scripts.Game.Rank
             usersList.Clear();
             _rankList.numItems = 0;
 
-            string wherestring = "{\"$gt\":0}";
-            Dictionary<string, object> scoreMap = new Dictionary<string, object>();
-            scoreMap["score"] = wherestring;
-
             // This requests at most 100 rows with a score above zero, sorted by score from high to
             // low, with username as the tie-breaker.
             GameEngine.inst.StartCoroutine(BmobUtils.Find("GameScore", "{\"score\":{\"$gt\":0}}", "order=-score,username&count=100", (txt, err) =>
