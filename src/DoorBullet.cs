@@ -187,8 +187,7 @@ namespace Assets.Scripts.Game
         private int CalcScore(int cnt)
         {
             // 200 points per enemy, so 4 enemies give 800.
-            int score = 200 * cnt;
-            return score;
+            return 200 * cnt;
         }
 
         void ShowAnim()
@@ -202,7 +201,7 @@ namespace Assets.Scripts.Game
             for (int i = 0; i < spriteRendererList.Length; i++)
             {
                 SpriteRenderer sr = spriteRendererList[i];
-                var s = DG.Tweening.DOTween.Sequence();
+                var s = DOTween.Sequence();
                 Color c = sr.color;
                 s.Append(sr.DOColor(Color.white, tmpTime));
                 s.Append(sr.DOColor(c, tmpTime));

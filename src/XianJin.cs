@@ -121,9 +121,9 @@ namespace Assets.Scripts.Game
             // The search reaches one tile width to each side.
             float distance = size.x ;
 
-            Vector2 dia = isRight ? Vector2.right : Vector2.left;
+            Vector2 direction = isRight ? Vector2.right : Vector2.left;
 
-            RaycastHit2D raycastHit2D = Physics2D.Raycast(_transform.position, dia, distance, 1<<LayerMask.NameToLayer("Ground"));
+            RaycastHit2D raycastHit2D = Physics2D.Raycast(_transform.position, direction, distance, 1<<LayerMask.NameToLayer("Ground"));
 
             LTGround g = null;
 

@@ -284,8 +284,7 @@ namespace Assets.Scripts.Game.UI
 			_scoreAddNumAnim.Add(score,totalScore);
 			// Checked after every score gain; when an extra life is granted the tip is shown and
 			// the life text refreshed.
-			bool jlLife = GameRole.inst.CheckJLLife(totalScore);
-			if(jlLife){
+			if(GameRole.inst.CheckJLLife(totalScore)){
 				ShowJLLifeTip();
 				UpdateLife(GameRole.inst.GetLife());
 			}
@@ -548,7 +547,7 @@ namespace Assets.Scripts.Game.UI
 		{
 			// Only accumulated while running, so paused time is not counted.
 			gameRunTime += Time.deltaTime;
-			_timeTxt.text = "TIME "+(string.Format("{0:F1}s",gameRunTime));
+			_timeTxt.text = "TIME "+string.Format("{0:F1}s",gameRunTime);
 			// Hurry warnings fire at 30, 60 and 90 seconds; each ShowHurry is expected to advance
 			// hurryCnt so each threshold fires once.
 			switch (Hurry.inst.hurryCnt) {
