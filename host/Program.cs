@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using engine.utils.bmob.utils;
 
-// The start: `--seed N` (and `--platform IPhonePlayer` for job 8), then one command a line from stdin.
+// The start: `--seed N` (and `--platform IPhonePlayer` for Game Center), then one command a line from stdin.
 static class Program
 {
 	static void Main(string[] args)

@@ -121,7 +121,7 @@ static class Scenes
 		g.AddComponent<LTGround>();
 	}
 
-	// PLAN 6: walls at x = -8/8, floor tops at y = -4, -1, 2, ceiling 5, shaft x in [-1, 1].
+	// Every level: walls at x = -8/8, floor tops at y = -4, -1, 2, ceiling 5, shaft x in [-1, 1].
 	static void Level(string name, Transform parent)
 	{
 		var lv = Go(name, parent, 0, 0).transform;

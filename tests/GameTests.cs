@@ -7,7 +7,7 @@ using Assets.Scripts.Game.UI;
 using engine.utils;
 using Xunit;
 
-// Game jobs 9-23 of PLAN 8 through the start's Session; slow or random set-ups made through the game's objects.
+// The game's jobs through the start's Session; slow or random set-ups made through the game's objects.
 public class GameTests
 {
 	Session s;

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Menu jobs 1-8 of PLAN 8, played through the start's Session.
+// The menu's jobs, played through the start's Session.
 public class MenuTests
 {
 	internal static string TablePath => Path.Combine(Play.Dir, "bmob", "GameScore.json");
