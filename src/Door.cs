@@ -42,7 +42,8 @@ namespace Assets.Scripts.Game
         // Update is called once per frame
         void Update()
         {
-            if(isShot)            {
+            if (isShot)
+            {
                 FadeCloseShot();
             }
         }

@@ -128,7 +128,7 @@ public class EnemyControl : MonoBehaviour
             dir = -1;
         }
         //如果是猫戴着帽子,确保往玩家方向走.
-        if (enemyType == 3)
+        if (this.IsWDCat)
         {
             dir = GetPlayerDir();
         }
